@@ -39,7 +39,7 @@ namespace Dorrivik.ImageUploadField.Drivers
 
         protected override DriverResult Display(ContentPart part, global::Dorrivik.ImageUploadField.Fields.ImageUploadField field, string displayType, dynamic shapeHelper)
         {
-            string imagePath = field.ImageUrl == null
+            string imagePath = string.IsNullOrEmpty(field.ImageUrl)
                 ? null
                 : _storageProvider.GetPublicUrl(field.ImageUrl.Replace("//", "/").TrimStart('/'));
             return ContentShape("Fields_ImageUpload", field.Name, s => s.Name(field.Name).ImagePath(imagePath).ImageTitle(field.Name));
@@ -49,7 +49,7 @@ namespace Dorrivik.ImageUploadField.Drivers
         {
             var settings = field.PartFieldDefinition.Settings.GetModel<ImageUploadFieldSettings>();
         
-            var imagePath = field.ImageUrl == null
+            var imagePath = string.IsNullOrEmpty(field.ImageUrl)
                 ? null
                 : _storageProvider.GetPublicUrl(field.ImageUrl.Replace("//", "/").TrimStart('/'));
 
