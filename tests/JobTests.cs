@@ -19,13 +19,15 @@ using Orchard.Web;
 using Xunit;
 using Field = Dorrivik.ImageUploadField.Fields.ImageUploadField;
 
-public class JobTests {
+public class JobTests : IDisposable {
     private readonly string _media = Path.GetTempPath() + Guid.NewGuid();
     private readonly ContentPart _part = new ContentPart { PartDefinition = new ContentPartDefinition { Name = "Article" } };
     private readonly Field _field = new Field { Name = "Picture", DisplayName = "Picture",
         PartFieldDefinition = new ContentPartFieldDefinition { FieldDefinition = new ContentFieldDefinition { Name = "ImageUploadField" } } };
     private IStorageProvider Storage => new FileSystemStorageProvider(_media, "/Media/");
     private ImageUploadFieldDriver Driver => new ImageUploadFieldDriver(null, Storage, null);
+
+    public void Dispose() { if (Directory.Exists(_media)) Directory.Delete(_media, true); }
 
     private static ContentController Updater(string prefix, string form) => new ContentController { ControllerContext = new ControllerContext(),
         ValueProvider = new NameValueCollectionValueProvider(HttpUtility.ParseQueryString(prefix + form.Replace("&", "&" + prefix)), null) };

@@ -1,5 +1,4 @@
-// Stands in for Orchard's framework: the types the module and its views call, in Orchard's
-// namespaces, with only the members they call.
+// Stands in for Orchard's framework: the types and members that the module and its views call.
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
@@ -214,11 +213,7 @@ namespace Orchard.ContentManagement.MetaData.Builders {
         private readonly ContentPartFieldDefinition _definition;
         public ContentPartFieldDefinitionBuilder(ContentPartFieldDefinition definition) { _definition = definition; }
         public string FieldType => _definition.FieldDefinition.Name;
-
-        public ContentPartFieldDefinitionBuilder WithSetting(string name, string value) {
-            _definition.Settings[name] = value;
-            return this;
-        }
+        public ContentPartFieldDefinitionBuilder WithSetting(string name, string value) { _definition.Settings[name] = value; return this; }
     }
 }
 
@@ -277,11 +272,7 @@ namespace Orchard.UI.Resources {
 
     public class ResourceDefinition {
         public string Url { get; private set; }
-
-        public ResourceDefinition SetUrl(string url) {
-            Url = url;
-            return this;
-        }
+        public ResourceDefinition SetUrl(string url) { Url = url; return this; }
     }
 
     public class ScriptRegister {
