@@ -1,1 +1,2 @@
+<%-- Stands in for Orchard's web host. --%>
 <%@ Application Inherits="Orchard.Web.MvcApplication" %>
