@@ -12,7 +12,6 @@ using Dorrivik.ImageUploadField.Settings;
 using Orchard.ContentManagement;
 using Orchard.ContentManagement.Handlers;
 using Orchard.ContentManagement.MetaData.Builders;
-using Orchard.ContentManagement.MetaData.Models;
 using Orchard.FileSystems.Media;
 using Orchard.UI.Resources;
 using Orchard.Web;
@@ -21,9 +20,8 @@ using Field = Dorrivik.ImageUploadField.Fields.ImageUploadField;
 
 public class JobTests : IDisposable {
     private readonly string _media = Path.GetTempPath() + Guid.NewGuid();
-    private readonly ContentPart _part = new ContentPart { PartDefinition = new ContentPartDefinition { Name = "Article" } };
-    private readonly Field _field = new Field { Name = "Picture", DisplayName = "Picture",
-        PartFieldDefinition = new ContentPartFieldDefinition { FieldDefinition = new ContentFieldDefinition { Name = "ImageUploadField" } } };
+    private readonly ContentPart _part = ContentController.Part;
+    private readonly Field _field = ContentController.NewField();
     private IStorageProvider Storage => new FileSystemStorageProvider(_media, "/Media/");
     private ImageUploadFieldDriver Driver => new ImageUploadFieldDriver(null, Storage, null);
 
@@ -32,9 +30,12 @@ public class JobTests : IDisposable {
     private static ContentController Updater(string prefix, string form) => new ContentController { ControllerContext = new ControllerContext(),
         ValueProvider = new NameValueCollectionValueProvider(HttpUtility.ParseQueryString(prefix + form.Replace("&", "&" + prefix)), null) };
 
+    private static HttpPostedFileBase[] _posted;
+
     private Func<string, object> Post(string folder, params HttpPostedFileBase[] files) {
+        _posted = files;
         var controller = new HomeController(null, Storage, null, null, null);
-        controller.ControllerContext = new ControllerContext(new Context { Posted = files }, new RouteData(), controller);
+        controller.ControllerContext = new ControllerContext(new Context(), new RouteData(), controller);
         var data = controller.AsyncUpload(600, 600, folder).Data;
         return name => data.GetType().GetProperty(name)?.GetValue(data);
     }
@@ -51,8 +52,10 @@ public class JobTests : IDisposable {
     }
 
     [Fact]
-    public void UploadRefusesBadFolderOrNoFile() {
+    public void UploadRefusesBadFolderTypeOrNoFile() {
+        Assert.True(typeof(HomeController).GetMethod("AsyncUpload").IsDefined(typeof(ValidateAntiForgeryTokenAttribute), false));
         Assert.NotNull(Post("Images/..", new Png())("error"));
+        Assert.NotNull(Post("Images", new Png { Name = "a.html" })("error"));
         Assert.NotNull(Post("Images")("error"));
         Assert.False(Directory.Exists(_media));
     }
@@ -122,22 +125,20 @@ public class JobTests : IDisposable {
     }
 
     private class Context : HttpContextBase {
-        public HttpPostedFileBase[] Posted;
-        public override HttpRequestBase Request => new Request { Posted = Posted };
+        public override HttpRequestBase Request => new Request();
     }
 
     private class Request : HttpRequestBase {
-        public HttpPostedFileBase[] Posted;
-        public override HttpFileCollectionBase Files => new Files { Posted = Posted };
+        public override HttpFileCollectionBase Files => new Files();
     }
 
     private class Files : HttpFileCollectionBase {
-        public HttpPostedFileBase[] Posted;
-        public override HttpPostedFileBase this[int index] => Posted[index];
+        public override HttpPostedFileBase this[int index] => _posted[index];
     }
 
     private class Png : HttpPostedFileBase {
-        public override string FileName => "a.png";
+        public string Name = "a.png";
+        public override string FileName => Name;
         public override Stream InputStream => new MemoryStream(new byte[] { 1, 2 });
         public override int ContentLength => 2;
     }

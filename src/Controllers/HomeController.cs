@@ -40,13 +40,14 @@ namespace Dorrivik.ImageUploadField.Controllers
         public ILogger Logger { get; set; }
         public IOrchardServices Services { get; set; }
         
-        [HttpPost]
+        [HttpPost, ValidateAntiForgeryToken]
         public JsonResult AsyncUpload(int initialUploadHeight, int initialUploadWidth, string folder)
         {
             try
             {
                 var input = Request.Files[0];
                 if (input == null || input.ContentLength <= 0) throw new NullReferenceException("input file was null");
+                if (!new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }.Contains(Path.GetExtension(input.FileName).ToLowerInvariant())) throw new ArgumentException("Invalid file type", "file");
                 if (!IsWithinStorage(folder))
                 {
                     throw new ArgumentException("Invalid folder", "folder");

@@ -1,4 +1,3 @@
-/* Posts the chosen file with the given fields and hands the JSON answer to done. */
 (function ($) {
     $.fn.asyncUpload = function (options) {
         return this.on("change", function () {

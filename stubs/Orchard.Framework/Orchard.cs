@@ -282,10 +282,7 @@ namespace Orchard.UI.Resources {
         public static List<string> Required(HttpContextBase context) =>
             (List<string>)(context.Items["Scripts"] ?? (context.Items["Scripts"] = new List<string>()));
 
-        public void Require(string name) {
-            var url = ResourceManifestBuilder.Current.Resolve("Script", name);
-            if (!Required(_context).Contains(url)) Required(_context).Add(url);
-        }
+        public void Require(string name) => Required(_context).Add(ResourceManifestBuilder.Current.Resolve("Script", name));
     }
 }
 

@@ -1,5 +1,4 @@
-// Stands in for Orchard's web host: loads the module and, as Orchard's content and content-type
-// editors, keeps one content item whose part "Article" holds one ImageUploadField "Picture".
+// Stands in for Orchard's web host and its editors: one part "Article" with one ImageUploadField.
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
@@ -41,11 +40,13 @@ namespace Orchard.Web {
     }
 
     public class ContentController : Controller, IUpdateModel {
-        private static readonly ContentPart Part = new ContentPart { PartDefinition = new ContentPartDefinition { Name = "Article" } };
-        private static readonly ImageUploadField Field = new ImageUploadField { Name = "Picture", DisplayName = "Picture",
-            PartFieldDefinition = new ContentPartFieldDefinition { FieldDefinition = new ContentFieldDefinition { Name = "ImageUploadField" } } };
+        public static readonly ContentPart Part = new ContentPart { PartDefinition = new ContentPartDefinition { Name = "Article" } };
+        private static readonly ImageUploadField Field = NewField();
         private readonly ImageUploadFieldDriver _driver = new ImageUploadFieldDriver(null, MvcApplication.Storage, null);
         private readonly ImageUploadFieldEditorEvents _events = new ImageUploadFieldEditorEvents();
+
+        public static ImageUploadField NewField() => new ImageUploadField { Name = "Picture", DisplayName = "Picture",
+            PartFieldDefinition = new ContentPartFieldDefinition { FieldDefinition = new ContentFieldDefinition { Name = "ImageUploadField" } } };
 
         public ActionResult Index() => Page(null, null);
 
