@@ -94,9 +94,9 @@ namespace Dorrivik.ImageUploadField.Drivers
 
         protected override void Importing(ContentPart part, global::Dorrivik.ImageUploadField.Fields.ImageUploadField field, ImportContentContext context)
         {
-            var importedEmail = context.Attribute(GetPrefix(field, part), "ImageUpload");
-            if(importedEmail != null) {
-                field.Storage.Set(null, importedEmail);
+            var importedImageUrl = context.Attribute(GetPrefix(field, part), "ImageUpload");
+            if(importedImageUrl != null) {
+                field.Storage.Set(null, importedImageUrl);
             }
         }
 
