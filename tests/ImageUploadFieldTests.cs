@@ -18,7 +18,7 @@ using Orchard.Web;
 using Xunit;
 using Field = Dorrivik.ImageUploadField.Fields.ImageUploadField;
 
-public class JobTests : IDisposable {
+public class ImageUploadFieldTests : IDisposable {
     private readonly string _media = Path.GetTempPath() + Guid.NewGuid();
     private readonly ContentPart _part = ContentController.Part;
     private readonly Field _field = ContentController.NewField();
